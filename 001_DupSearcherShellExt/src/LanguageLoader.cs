@@ -116,7 +116,7 @@ namespace DupSearcherShellExt
                             var property = line.Substring(0, indexOf).Trim();
                             var value = new StringBuilder(line.Substring(indexOf + 1)
                                 .Trim());
-                            if (value.Length > 0 && value[0] == '"' && value[value.Length - 1] == '"')
+                            if (value.Length > 1 && value[0] == '"' && value[value.Length - 1] == '"')
                             {
                                 value.Remove(0, 1);
                                 value.Remove(value.Length - 1, 1);

@@ -126,13 +126,15 @@ namespace UninstallHelper
 
         private static void Trace(string text, params object[]  arg)
         {
+            if(arg.Length > 0)
+            {
+                text = string.Format(text, arg);
+            }
             if(_verbose)
             {
-                // The message is also a composite format string, so a literal brace in a message
-                // or exception text would make formatting throw.
-                Console.WriteLine(text, arg);
+                Console.WriteLine(text);
             }
-            System.Diagnostics.Trace.TraceInformation(text , arg);
+            System.Diagnostics.Trace.TraceInformation(text);
         }
 
         public static bool DeleteFileDelayed(string filename)
