@@ -44,10 +44,10 @@ namespace UninstallHelper
                         directoryName = ".";
                     }
 
-                    var name0  = Path.GetFileNameWithoutExtension(fileName);
+                    var baseName  = Path.GetFileNameWithoutExtension(fileName);
                     // Matches renamed copies such as "name [guid].old" left in the same folder by
                     // earlier runs; the original extension is not part of the pattern.
-                    var spec = string.Format("{0} [{1}].old", name0, "*");
+                    var spec = string.Format("{0} [{1}].old", baseName, "*");
                     var leftOvers = Directory.GetFiles(directoryName, spec  );
                     foreach( var item in leftOvers)
                     {
@@ -73,21 +73,21 @@ namespace UninstallHelper
                         {
                             directoryName = ".";
                         }
-                        var name0  = Path.GetFileNameWithoutExtension(fileName);
-                        var name1 = string.Format("{0} [{1}].old", name0, Guid.NewGuid());
+                        var baseName  = Path.GetFileNameWithoutExtension(fileName);
+                        var oldName = string.Format("{0} [{1}].old", baseName, Guid.NewGuid());
                         var destSpec = "";
-                        if(!string.IsNullOrEmpty(name1))
+                        if(!string.IsNullOrEmpty(oldName))
                         {
                             var sourceSpec = fileName;
-                            destSpec = Path.Combine(directoryName, name1);
+                            destSpec = Path.Combine(directoryName, oldName);
                             try {
-                                Trace("Renaming file {0} to {1}", sourceSpec, name1);
+                                Trace("Renaming file {0} to {1}", sourceSpec, oldName);
                                 File.Move(sourceSpec, destSpec);
                                 sourceSpec = destSpec;
                                 // The move to the temp folder keeps the same "[guid].old" name, so
                                 // even if it fails the renamed copy still matches the leftover
                                 // pattern and is deleted by a later run.
-                                destSpec = Path.Combine(Path.GetTempPath(), name1); 
+                                destSpec = Path.Combine(Path.GetTempPath(), oldName); 
                                 Trace("Moving file {0} to {1}", sourceSpec, destSpec);
                                 File.Move(sourceSpec, destSpec);
                                 
@@ -104,8 +104,7 @@ namespace UninstallHelper
                         {
                             try { 
                                 Trace("DeleteFileDelayed file {0} ", destSpec);
-                                bool tmp = DeleteFileDelayed( destSpec);
-                                Trace("DeleteFileDelayed file res={0} ", tmp);
+                                Trace("DeleteFileDelayed file res={0} ", DeleteFileDelayed(destSpec));
                             }
                             catch(Exception ex)
                             {
