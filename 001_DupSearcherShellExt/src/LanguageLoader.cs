@@ -72,11 +72,10 @@ namespace DupSearcherShellExt
             string[] langSelectNames = { CultureInfo.CurrentCulture.Name, CultureInfo.CurrentCulture.EnglishName, CultureInfo.CurrentCulture.NativeName, CultureInfo.CurrentCulture.TwoLetterISOLanguageName, CultureInfo.CurrentCulture.Parent.Name, CultureInfo.CurrentCulture.Parent.EnglishName, CultureInfo.CurrentCulture.Parent.NativeName, CultureInfo.CurrentCulture.Parent.TwoLetterISOLanguageName };
             // The first file in list order that matches any culture candidate wins, even if a
             // later file would match a more specific one; this returns null when nothing matches.
-            string lan = languageList.FirstOrDefault(lang => { string langName = Lang.GetName(lang);
+            return languageList.FirstOrDefault(lang => { string langName = Lang.GetName(lang);
                 string langCode = Lang.GetCode(lang);
                 return langSelectNames.Any(t => langName.Equals(t, StringComparison.CurrentCultureIgnoreCase) || langCode.Equals(t, StringComparison.CurrentCultureIgnoreCase));
             });
-            return lan;
         }
 
         /// <summary>   Loads a language.  We load a specific language definition (*.lng file)
@@ -96,37 +95,32 @@ namespace DupSearcherShellExt
                 return map;
             }
             IEnumerable<string> allLines = File.ReadLines(file.FullName);
-            using (IEnumerator<string> enumerator = (from l in allLines
-                                                     select l.Trim()).GetEnumerator())
-               {
-                while (enumerator.MoveNext())
+            foreach (string line in from l in allLines select l.Trim())
+            {
+                // Lines are already trimmed, so indented entries count, but the prefix match
+                // is case-sensitive and every other line is ignored.
+                if (line.StartsWith("ExplorerContextMenu_"))
                 {
-                    string line = enumerator.Current;
-                    // Lines are already trimmed, so indented entries count, but the prefix match
-                    // is case-sensitive and every other line is ignored.
-                    if (line.StartsWith("ExplorerContextMenu_"))
+                    // Splits at the first '=' so values may contain '=':
+                    // `ExplorerContextMenu_Find = "A = B"` gives key
+                    // `ExplorerContextMenu_Find` and value `A = B`. A line starting with '='
+                    // has no key and is skipped.
+                    int indexOf = line.IndexOf('=');
+                    if (indexOf > 0)
                     {
-                        // Splits at the first '=' so values may contain '=':
-                        // `ExplorerContextMenu_Find = "A = B"` gives key
-                        // `ExplorerContextMenu_Find` and value `A = B`. A line starting with '='
-                        // has no key and is skipped.
-                        int indexOf = line.IndexOf('=');
-                        if (indexOf > 0)
+                        var property = line.Substring(0, indexOf).Trim();
+                        var value = new StringBuilder(line.Substring(indexOf + 1)
+                            .Trim());
+                        if (value.Length > 1 && value[0] == '"' && value[value.Length - 1] == '"')
                         {
-                            var property = line.Substring(0, indexOf).Trim();
-                            var value = new StringBuilder(line.Substring(indexOf + 1)
-                                .Trim());
-                            if (value.Length > 1 && value[0] == '"' && value[value.Length - 1] == '"')
-                            {
-                                value.Remove(0, 1);
-                                value.Remove(value.Length - 1, 1);
-                            }
-                            // An empty value such as `Key=""` leaves the key absent, and a later
-                            // line with the same key overwrites an earlier one.
-                            if (property.Length > 0 && value.Length > 0)
-                            {
-                                map[property] = value.ToString();
-                            }
+                            value.Remove(0, 1);
+                            value.Remove(value.Length - 1, 1);
+                        }
+                        // An empty value such as `Key=""` leaves the key absent, and a later
+                        // line with the same key overwrites an earlier one.
+                        if (property.Length > 0 && value.Length > 0)
+                        {
+                            map[property] = value.ToString();
                         }
                     }
                 }
