@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>   Jobs of the language loader, with .lng files in the settings folder and in
+    /// <summary>   Tests of the language loader, with .lng files in the settings folder and in
     ///             `Language` beside the assembly.  </summary>
     public class LanguageLoaderTests : IDisposable
     {

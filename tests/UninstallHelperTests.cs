@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>   Jobs of the uninstall helper, run through its own entry point.  </summary>
+    /// <summary>   Tests of the uninstall helper, run through its own entry point.  </summary>
     public class UninstallHelperTests : IDisposable
     {
         private readonly string _dir = Directory.CreateTempSubdirectory().FullName;
